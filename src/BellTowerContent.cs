@@ -1,10 +1,8 @@
-using BepInEx;
 using EntityStates;
 using R2API;
 using RoR2;
 using RoR2.CharacterAI;
 using RoR2.ContentManagement;
-using RoR2.Networking;
 using RoR2.Projectile;
 using RoR2.Skills;
 using StandaloneBellTower.Components;

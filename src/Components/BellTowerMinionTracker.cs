@@ -24,7 +24,7 @@ namespace StandaloneBellTower.Components {
     /// </summary>
     public List<CharacterMaster> Bells => Prune(bells) >= 0 ? bells : bells;
 
-    public CharacterMaster Summon(GameObject masterPrefab, Transform spawnPoint, bool isBell) {
+    public CharacterMaster Summon(GameObject masterPrefab, Transform spawnPoint, bool countsAsBell) {
       // Spawning is server-only; clients and missing inputs get null.
       if (!NetworkServer.active || !masterPrefab || !spawnPoint) return null;
       var summon = new MasterSummon {
@@ -42,7 +42,7 @@ namespace StandaloneBellTower.Components {
       if (body && body.master && master.minionOwnership && master.minionOwnership.ownerMaster != body.master) {
         master.minionOwnership.SetOwner(body.master);
       }
-      (isBell ? bells : monsters).Add(master);
+      (countsAsBell ? bells : monsters).Add(master);
 
       var monsterBody = master.GetBody();
       if (monsterBody) {

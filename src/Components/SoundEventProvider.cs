@@ -1,12 +1,8 @@
-using HG;
 using RoR2;
 using RoR2.Projectile;
 using UnityEngine;
 using UnityEngine.Networking;
 using EntityStates;
-using RoR2.Audio;
-using RoR2.Orbs;
-using RoR2.Items;
 using System.Runtime.CompilerServices;
 using UnityEngine.AddressableAssets;
 
