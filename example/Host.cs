@@ -66,13 +66,15 @@ namespace Example
             }
         }
 
-        /// <summary>Steps until the machine is back in its main state, a minute at most.</summary>
+        /// <summary>Steps at least once, until the machine is back in its main state, a minute at most.</summary>
         public static void StepUntilMain(EntityStateMachine machine)
         {
-            for (int i = 0; i < 3000 && !(machine.state is GenericCharacterMain); i++)
+            int steps = 0;
+            do
             {
                 Engine.Step();
             }
+            while (++steps < 3000 && !(machine.state is GenericCharacterMain));
         }
     }
 }

@@ -38,7 +38,6 @@ namespace Example
             foreach (SkillDef skill in pack.skillDefs)
             {
                 body.SetNextState(skill.activationState.Instantiate());
-                Host.Step(Time.fixedDeltaTime);
                 Host.StepUntilMain(body);
             }
             Host.Step(3f);

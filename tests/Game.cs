@@ -54,6 +54,11 @@ namespace Tests
             return EntityStateMachine.FindByCustomName(body.gameObject, "Body");
         }
 
+        internal static bool Near(Vector3 a, Vector3 b)
+        {
+            return (a - b).magnitude < 1e-3f;
+        }
+
         internal static string Output(Action action)
         {
             TextWriter console = Console.Out;
