@@ -79,14 +79,12 @@ namespace RoR2
 
     public enum AttackerFiltering
     {
-        Default,
         AlwaysHitSelf
     }
 
     public enum ItemDisplayRuleType
     {
-        ParentedPrefab,
-        LimbMask
+        ParentedPrefab
     }
 
     [Flags]
@@ -545,14 +543,12 @@ namespace RoR2
     {
         public enum FalloffModel
         {
-            None,
-            Linear
+            None
         }
 
         public enum LoSType
         {
-            None,
-            NearestHit
+            None
         }
 
         public GameObject attacker;
@@ -600,9 +596,7 @@ namespace RoR2
     {
         public enum MonsterSpawnDistance
         {
-            Standard,
-            Close,
-            Far
+            Standard
         }
     }
 
@@ -813,8 +807,6 @@ namespace RoR2.ContentManagement
 
         public static event Action<AddContentPackProviderDelegate> collectContentPackProviders;
 
-        public static ContentPack[] allLoadedContentPacks { get; private set; } = new ContentPack[0];
-
         /// <summary>
         /// The game's content load, once a game: gathers the providers, runs each one's three
         /// steps as coroutines to the end, then numbers the bodies of the game and of the packs.
@@ -834,10 +826,9 @@ namespace RoR2.ContentManagement
                 Console.WriteLine($"content pack {provider.identifier} loaded");
                 packs.Add(generate.output);
             }
-            allLoadedContentPacks = packs.ToArray();
             IEnumerable<GameObject> gameBodies = Addressables.hostContent.Values.OfType<GameObject>().Where(g => g.GetComponent<CharacterBody>());
             BodyCatalog.SetBodyPrefabs(gameBodies.Concat(packs.SelectMany(p => p.bodyPrefabs)).ToArray());
-            return allLoadedContentPacks;
+            return packs.ToArray();
         }
 
         /// <summary>Runs a coroutine to its end; a yielded IEnumerator runs nested.</summary>

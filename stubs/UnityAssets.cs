@@ -24,7 +24,6 @@ namespace UnityEngine
 
     public class AssetBundleRequest : AsyncOperation
     {
-        public Object[] allAssets { get; internal set; }
     }
 
     public class AssetBundle : Object
@@ -54,7 +53,7 @@ namespace UnityEngine
 
         public AssetBundleRequest LoadAllAssetsAsync()
         {
-            return new AssetBundleRequest { allAssets = assets.Values.ToArray() };
+            return new AssetBundleRequest();
         }
     }
 

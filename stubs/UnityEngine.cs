@@ -26,11 +26,6 @@ namespace UnityEngine
             return !ReferenceEquals(obj, null) && !obj.destroyed;
         }
 
-        public override string ToString()
-        {
-            return name;
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             if (original is GameObject prefab)
@@ -107,8 +102,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; }
-
-        public GameObject gameObject => this;
 
         private void Attach(Component component)
         {

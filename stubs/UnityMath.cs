@@ -31,16 +31,10 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
 
         public static Vector3 Cross(Vector3 a, Vector3 b)
         {
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-        }
-
-        public static float Distance(Vector3 a, Vector3 b)
-        {
-            return (a - b).magnitude;
         }
 
         public override string ToString()
@@ -250,7 +244,6 @@ namespace UnityEngine
     public enum LightShadows
     {
         None,
-        Hard,
         Soft
     }
 
@@ -265,14 +258,12 @@ namespace UnityEngine
 
     public enum RigidbodyInterpolation
     {
-        None,
-        Interpolate
+        None
     }
 
     public enum CollisionDetectionMode
     {
-        Discrete,
-        Continuous
+        Discrete
     }
 
     public class Rigidbody : Component
