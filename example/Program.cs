@@ -49,8 +49,12 @@ namespace Example
             Console.WriteLine($"tower: {tower.healthComponent.health:0}/{tower.healthComponent.fullHealth:0} health, {tower.GetComponent<BellTowerMinionTracker>().AliveBellCount} bells");
 
             tower.healthComponent.health = 0f;
-            Host.Step(12.1f);
-            Console.WriteLine($"after death: {UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("BellTowerDeathEffect"))} death effects, {tower.GetComponent<BellTowerMinionTracker>().AliveBellCount} bells");
+            for (int i = 0; i < 2; i++)
+            {
+                Host.Step(i == 0 ? 0.1f : 12f);
+                Transform effect = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "BellTowerDeathEffect(Clone)");
+                Console.WriteLine($"{Time.time:0.#} s: death effect {(effect ? "at " + effect.position : "gone")}, model {(tower.GetComponent<ModelLocator>().modelTransform ? "kept" : "removed")}, {tower.GetComponent<BellTowerMinionTracker>().AliveBellCount} bells");
+            }
             return 0;
         }
     }

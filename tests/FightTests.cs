@@ -36,22 +36,23 @@ namespace Tests
         [Fact]
         public void FireBallsShootsAboveBellsInRangeAndFromTheSixMuzzles()
         {
-            EntityStateMachine body = Game.Body(Game.Tower());
+            CharacterBody tower = Game.Tower();
+            EntityStateMachine body = Game.Body(tower);
             body.SetNextState(new SummonBells());
             Host.StepUntilMain(body);
+            tower.GetComponent<BellTowerMinionTracker>().Bells[1].GetBody().transform.position = new Vector3(61f, 0f, 0f);
             body.SetNextState(new FireBalls());
 
             string output = Game.Output(() => Host.Step(0.7f));
-            Assert.Equal(4, output.Split("projectile").Length - 1);
+            Assert.Equal(3, output.Split("projectile").Length - 1);
             Assert.Contains("fired at (-6, 5, 0), 90 damage", output);
-            Assert.Contains("fired at (6, 5, 0), 90 damage", output);
             Assert.Contains("fired at (0, 10, 3), 90 damage", output);
             Host.Step(4.2f);
             Assert.IsType<FireBalls>(body.state);
             Host.Step(0.2f);
             Assert.IsType<GenericCharacterMain>(body.state);
             ProjectileDamage[] balls = Object.FindObjectsOfType<ProjectileDamage>();
-            Assert.Equal(8, balls.Length);
+            Assert.Equal(7, balls.Length);
             Assert.All(balls, b => Assert.True(Game.Near(Vector3.forward, b.transform.forward)));
         }
 

@@ -58,6 +58,15 @@ namespace Tests
             Host.Step(0.02f);
             Assert.Equal(3, Minions(tower).Length);
 
+            tower = Game.Tower();
+            ClassicStageInfo stage = ClassicStageInfo.instance;
+            stage.monsterDccs = Object.Instantiate(stage.monsterDccs);
+            stage.monsterDccs.categories[2].selectionWeight = 0f;
+            stage.RebuildCards();
+            Game.Body(tower).SetNextState(new SummonMonsters());
+            Host.Step(0.02f);
+            Assert.Empty(Minions(tower));
+
             tower = Game.Tower("[Summons]\nSummon Monsters = false\n");
             Game.Body(tower).SetNextState(new SummonMonsters());
             Host.Step(0.02f);
