@@ -155,6 +155,11 @@ namespace RoR2
         public KeyAssetRuleGroup[] keyAssetRuleGroups = new KeyAssetRuleGroup[0];
     }
 
+    public class GenericSkill : MonoBehaviour
+    {
+        public SkillFamily skillFamily;
+    }
+
     public class CharacterModel : MonoBehaviour
     {
         public ItemDisplayRuleSet itemDisplayRuleSet;
@@ -725,14 +730,6 @@ namespace RoR2.Skills
         }
 
         public Variant[] variants = new Variant[0];
-    }
-}
-
-namespace RoR2
-{
-    public class GenericSkill : MonoBehaviour
-    {
-        public SkillFamily skillFamily;
     }
 }
 
