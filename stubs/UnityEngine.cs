@@ -28,9 +28,9 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            if (original is GameObject prefab)
+            if (original is GameObject)
             {
-                return (T)(Object)GameObject.Copy(prefab, null, prefab.transform.localPosition, prefab.transform.localRotation);
+                return Instantiate(original, (Transform)null);
             }
             var copy = (Object)Activator.CreateInstance(original.GetType(), true);
             GameObject.CopyFields(original, copy, new Dictionary<Object, Object>());
@@ -46,8 +46,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            GameObject copy = GameObject.Copy(original as GameObject, null, position, rotation);
-            return (T)(Object)copy;
+            return (T)(Object)GameObject.Copy(original as GameObject, null, position, rotation);
         }
 
         /// <summary>Takes effect at once here, where the engine waits for the end of the frame.</summary>
