@@ -79,6 +79,7 @@ namespace RoR2
 
     public enum AttackerFiltering
     {
+        NeverHitSelf,
         AlwaysHitSelf
     }
 
@@ -570,13 +571,14 @@ namespace RoR2
         public AttackerFiltering attackerFiltering;
         public LoSType losType;
 
-        /// <summary>Damages the living bodies of other teams within the radius.</summary>
+        /// <summary>Damages the living bodies of other teams within the radius, and the attacker's own with AlwaysHitSelf.</summary>
         public void Fire()
         {
             Console.WriteLine($"blast at {position}, radius {radius}, {baseDamage} damage");
             foreach (HurtBox hurtBox in HurtBox.readOnlyBullseyesList.ToArray())
             {
-                if (hurtBox.teamIndex != teamIndex && hurtBox.healthComponent.alive && (hurtBox.transform.position - position).sqrMagnitude <= radius * radius)
+                bool self = attackerFiltering == AttackerFiltering.AlwaysHitSelf && hurtBox.healthComponent.gameObject == attacker;
+                if ((hurtBox.teamIndex != teamIndex || self) && hurtBox.healthComponent.alive && (hurtBox.transform.position - position).sqrMagnitude <= radius * radius)
                 {
                     float damage = crit ? baseDamage * 2f : baseDamage;
                     Console.WriteLine($"{hurtBox.healthComponent.name} takes {damage} damage");

@@ -120,6 +120,7 @@ namespace Tests
             body.SetNextState(new Stomp());
             Host.Step(5.1f);
             Assert.False(survivor.healthComponent.alive);
+            Assert.Equal(tower.healthComponent.fullHealth, tower.healthComponent.health);
             Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "StompParticles(Clone)" && p.transform.parent.name == "Stomp");
 
             survivor = Host.SpawnSurvivor(new Vector3(0f, 0f, 10f));

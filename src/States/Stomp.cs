@@ -84,7 +84,7 @@ namespace StandaloneBellTower.States
                     crit = RollCrit(),
                     falloffModel = BlastAttack.FalloffModel.None,
                     damageType = DamageType.Stun1s,
-                    attackerFiltering = AttackerFiltering.AlwaysHitSelf,
+                    attackerFiltering = AttackerFiltering.NeverHitSelf,
                     losType = BlastAttack.LoSType.None,
                 }.Fire();
             }
