@@ -19,10 +19,14 @@ namespace StandaloneBellTower.Components {
     public int AliveBellCount => Prune(bells);
     public int AliveMonsterCount => Prune(monsters);
     /// <summary>
-    /// Pruning runs for its side effect; both branches return the same list, so callers always get
-    /// it with dead entries removed.
+    /// The living bells: dead entries are pruned from the list before it is returned.
     /// </summary>
-    public List<CharacterMaster> Bells => Prune(bells) >= 0 ? bells : bells;
+    public List<CharacterMaster> Bells {
+      get {
+        Prune(bells);
+        return bells;
+      }
+    }
 
     public CharacterMaster Summon(GameObject masterPrefab, Transform spawnPoint, bool countsAsBell) {
       // Spawning is server-only; clients and missing inputs get null.
