@@ -8,8 +8,8 @@ namespace System.Runtime.CompilerServices {
     /// <summary>
     /// Stores the given number unchanged as Version.
     /// </summary>
-    public RefSafetyRulesAttribute(int m) {
-      this.Version = m;
+    public RefSafetyRulesAttribute(int version) {
+      this.Version = version;
     }
   }
 }
